@@ -195,7 +195,7 @@ namespace BravaNia
         {
             foreach (cFirmwareData d in firmwares)
             {
-                if (devStat.devicePID == d.devStat.devicePID && devStat.serialNumber == d.devStat.serialNumber)
+                if (devStat.devicePID == d.devStat.devicePID && devStat.deviceVID == d.devStat.deviceVID && devStat.serialNumber == d.devStat.serialNumber)
                     return d;
             }
             return null;
