@@ -12,15 +12,15 @@ port = int(sys.argv[2]) if len(sys.argv) > 2 else 8000
 
 
 def firmware(vid, pid):
-    best = None
+    found = []
     for path in glob.glob(os.path.join(folder, '*.bin')):
         with open(path, 'rb') as f:
             head = f.read(11)
         if len(head) == 11:
             magic, v0, v1, v2, fvid, fpid = struct.unpack('<I3BHH', head)
             if magic == 0xDEDC1007 and ('%04X' % fvid, '%04X' % fpid) == (vid.upper(), pid.upper()):
-                best = max(best or ((v0, v1, v2), path), ((v0, v1, v2), path))
-    return best
+                found.append(((v0, v1, v2), path))
+    return max(found, default=None)
 
 
 def application(aid):
