@@ -28,8 +28,11 @@ namespace BravaNia
 
         public void ClearUpdates()
         {
-            firmwares.Clear();
-            checkInProgress.Clear();
+            lock (firmwares)
+            {
+                firmwares.Clear();
+                checkInProgress.Clear();
+            }
         }
 
         public void CheckForUpdates()
@@ -76,26 +79,30 @@ namespace BravaNia
                 data.updateIndexReceived = true;
                 data.devStat.OverrideVersion = true;
 
-                firmwares.Add(data);
+                lock (firmwares)
+                    firmwares.Add(data);
                 return;
             }
 
-            foreach (cFirmwareData d in firmwares)
-                if (d.devStat.devicePID == devStat.devicePID && d.devStat.deviceVID == devStat.deviceVID && d.devStat.serialNumber == devStat.serialNumber)
-                    return;
-
-            foreach(cFirmwareData d in checkInProgress)
-                if (d.devStat.devicePID == devStat.devicePID && d.devStat.deviceVID == devStat.deviceVID && d.devStat.serialNumber == devStat.serialNumber)
-                    return;
-
+            lock (firmwares)
             {
-                cFirmwareData data = new cFirmwareData();
-                data.devStat = devStat;
-                checkInProgress.Add(data);
+                foreach (cFirmwareData d in firmwares)
+                    if (d.devStat.devicePID == devStat.devicePID && d.devStat.deviceVID == devStat.deviceVID && d.devStat.serialNumber == devStat.serialNumber)
+                        return;
 
-                Thread t = new Thread(pCheckUpdatesEx);
-                t.Start(data);
-                updateChecks.Add(t);
+                foreach(cFirmwareData d in checkInProgress)
+                    if (d.devStat.devicePID == devStat.devicePID && d.devStat.deviceVID == devStat.deviceVID && d.devStat.serialNumber == devStat.serialNumber)
+                        return;
+
+                {
+                    cFirmwareData data = new cFirmwareData();
+                    data.devStat = devStat;
+                    checkInProgress.Add(data);
+
+                    Thread t = new Thread(pCheckUpdatesEx);
+                    t.Start(data);
+                    updateChecks.Add(t);
+                }
             }
         }
 
@@ -128,8 +135,11 @@ namespace BravaNia
                 Console.WriteLine("pCheckUpdates: Update check error #1");
 
                 rD.ErrorChecking = true;
-                firmwares.Add(rD);
-                checkInProgress.Remove(rD);
+                lock (firmwares)
+                {
+                    firmwares.Add(rD);
+                    checkInProgress.Remove(rD);
+                }
                 return;
             }
 
@@ -147,8 +157,11 @@ namespace BravaNia
                 Console.WriteLine("pCheckUpdates: Deserializing error");
 
                 rD.ErrorChecking = true;
-                firmwares.Add(rD);
-                checkInProgress.Remove(rD);
+                lock (firmwares)
+                {
+                    firmwares.Add(rD);
+                    checkInProgress.Remove(rD);
+                }
                 return;
             }
             
@@ -156,8 +169,11 @@ namespace BravaNia
             {
                 Console.WriteLine("pCheckUpdates: Update N/A");
                 
-                firmwares.Add(rD);
-                checkInProgress.Remove(rD);
+                lock (firmwares)
+                {
+                    firmwares.Add(rD);
+                    checkInProgress.Remove(rD);
+                }
                 return;
             }
 
@@ -185,18 +201,24 @@ namespace BravaNia
             Console.WriteLine("pCheckUpdates: Deserialization complete - latest firmware version: " + ver);
             rD.updateIndexReceived = true;
 
-            firmwares.Add(rD);
-            checkInProgress.Remove(rD);
+            lock (firmwares)
+            {
+                firmwares.Add(rD);
+                checkInProgress.Remove(rD);
+            }
 
             return;
         }
 
         public cFirmwareData GetAvailableUpdate(clsDeviceStatus devStat)
         {
-            foreach (cFirmwareData d in firmwares)
+            lock (firmwares)
             {
-                if (devStat.devicePID == d.devStat.devicePID && devStat.deviceVID == d.devStat.deviceVID && devStat.serialNumber == d.devStat.serialNumber)
-                    return d;
+                foreach (cFirmwareData d in firmwares)
+                {
+                    if (devStat.devicePID == d.devStat.devicePID && devStat.deviceVID == d.devStat.deviceVID && devStat.serialNumber == d.devStat.serialNumber)
+                        return d;
+                }
             }
             return null;
         }        
