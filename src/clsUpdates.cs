@@ -257,9 +257,8 @@ namespace BravaNia
                 try
                 {
                     XmlSerializer s = new XmlSerializer(typeof(cAppVersion));
-                    StreamReader r = new StreamReader(p + appUpdateIndexFile);
-                    appUpdateIndexData = (cAppVersion)s.Deserialize(r);
-                    r.Close();
+                    using (StreamReader r = new StreamReader(p + appUpdateIndexFile))
+                        appUpdateIndexData = (cAppVersion)s.Deserialize(r);
 
                     if(File.Exists(p + appUpdateIndexFile))
                         File.Delete(p + appUpdateIndexFile);
