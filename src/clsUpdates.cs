@@ -420,6 +420,7 @@ namespace BravaNia
             }
             catch
             {
+                s.Close();
                 binaryAvailable = false;
             }
             return false;
