@@ -415,6 +415,12 @@ namespace BravaNia
                     return false;
                 }
 
+                if (binaryCheckerComputed != binaryChecker)
+                {
+                    binaryAvailable = false;
+                    return false;
+                }
+
                 binaryAvailable = true;
                 return true;
             }

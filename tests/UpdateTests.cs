@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
@@ -63,7 +64,7 @@ namespace UpdateClient.Tests
             w.Write(vid);
             w.Write(pid);
             w.Write(binary.Length);
-            w.Write((byte)0);
+            w.Write((byte)binary.Sum(b => b));
             w.Write(binary);
             return m.ToArray();
         }
@@ -106,6 +107,11 @@ namespace UpdateClient.Tests
 
             c = new cUpdateContents();
             Assert.False(c.LoadFromStream(new MemoryStream(file, 0, file.Length - 1)));
+            Assert.False(c.binaryAvailable);
+
+            file[file.Length - 1] ^= 1;
+            c = new cUpdateContents();
+            Assert.False(c.LoadFromStream(new MemoryStream(file)));
             Assert.False(c.binaryAvailable);
         }
 
