@@ -331,15 +331,15 @@ namespace BravaNia
 
                 string[] splited = appUpdateIndexData.file.Split('/');             
                 
-                Console.WriteLine("JANE DEBUG:  " + splited[splited.Length - 1].ToString());
-                dP.StartDownload(appUpdateIndexData.file, p + splited[splited.Length - 1].ToString());
+                Console.WriteLine("JANE DEBUG:  " + splited[splited.Length - 1]);
+                dP.StartDownload(appUpdateIndexData.file, p + splited[splited.Length - 1]);
 
                 dP.ShowDialog(owner);
 
                 if (dP.downloadComplete)
                 {
                     Process p2 = new Process();
-                    p2.StartInfo.FileName = p + splited[splited.Length - 1].ToString();
+                    p2.StartInfo.FileName = p + splited[splited.Length - 1];
                     try
                     {
                         p2.Start();
