@@ -228,7 +228,7 @@ namespace BravaNia
         {
             Console.WriteLine("pCheckAppUpdates: Checking for application updates...");
 
-            string p = System.IO.Path.GetTempPath() + "\\";
+            string p = Path.GetTempPath() + "\\";
 
             applicationUpdateAvailable = false;
 
@@ -327,7 +327,7 @@ namespace BravaNia
             {
                 frmDownloadProgress dP = new frmDownloadProgress();
                 
-                string p = System.IO.Path.GetTempPath() + "\\";
+                string p = Path.GetTempPath() + "\\";
 
                 string[] splited = appUpdateIndexData.file.Split('/');             
                 
@@ -383,11 +383,11 @@ namespace BravaNia
             return "v" + binaryVersion[0] + "." + binaryVersion[1] + "." + binaryVersion[2];
         }
 
-        public bool LoadFromStream(System.IO.Stream s)
+        public bool LoadFromStream(Stream s)
         {
             try
             {
-                System.IO.BinaryReader r = new System.IO.BinaryReader(s);
+                BinaryReader r = new BinaryReader(s);
 
                 uint magic_number = (uint)r.ReadInt32();
                 binaryVersion = new byte[3];
